@@ -36,6 +36,13 @@ namespace AIFileConvert.Tests
             return path;
         }
 
+        static string[] With(int index, string line)
+        {
+            string[] lines = (string[])Full.Clone();
+            lines[index] = line;
+            return lines;
+        }
+
         AIFile Load(string path)
         {
             AIFile ai = new AIFile();
@@ -81,24 +88,12 @@ namespace AIFileConvert.Tests
         [Fact]
         public void LoadCSV_RejectsBadFiles()
         {
-            string[] swapped = (string[])Full.Clone();
-            swapped[0] = Full[1];
-            swapped[1] = Full[0];
-            string[] noBlank = (string[])Full.Clone();
-            noBlank[9] = "x";
-            string[] badTitle = (string[])Full.Clone();
-            badTitle[10] = Title.Replace("Series_No", "No");
-            string[] shortRow = (string[])Full.Clone();
-            shortRow[12] = Row2.Substring(0, Row2.LastIndexOf(','));
-            string[] notNumber = (string[])Full.Clone();
-            notNumber[12] = "x" + Row2;
-
             Assert.Equal("指定的CSV文件不存在", Assert.Throws<Exception>(() => Load(Path.Combine(dir, "none.csv"))).Message);
-            Assert.Equal("表頭檔案資料有誤：資料順序不符", Assert.Throws<Exception>(() => Load(Write("a.csv", swapped))).Message);
-            Assert.Equal("表頭資訊後沒有空白行，後續資料可能有誤", Assert.Throws<Exception>(() => Load(Write("b.csv", noBlank))).Message);
-            Assert.Equal("資料Title行有誤，後續資料可能有誤", Assert.Throws<Exception>(() => Load(Write("c.csv", badTitle))).Message);
-            Assert.Equal("資料欄位數量有誤：21", Assert.Throws<Exception>(() => Load(Write("d.csv", shortRow))).Message);
-            Assert.StartsWith("資料欄位轉換有誤：", Assert.Throws<Exception>(() => Load(Write("e.csv", notNumber))).Message);
+            Assert.Equal("表頭檔案資料有誤：資料順序不符", Assert.Throws<Exception>(() => Load(Write("a.csv", With(0, Full[1])))).Message);
+            Assert.Equal("表頭資訊後沒有空白行，後續資料可能有誤", Assert.Throws<Exception>(() => Load(Write("b.csv", With(9, "x")))).Message);
+            Assert.Equal("資料Title行有誤，後續資料可能有誤", Assert.Throws<Exception>(() => Load(Write("c.csv", With(10, Title.Replace("Series_No", "No"))))).Message);
+            Assert.Equal("資料欄位數量有誤：21", Assert.Throws<Exception>(() => Load(Write("d.csv", With(12, Row2.Substring(0, Row2.LastIndexOf(',')))))).Message);
+            Assert.StartsWith("資料欄位轉換有誤：", Assert.Throws<Exception>(() => Load(Write("e.csv", With(12, "x" + Row2)))).Message);
         }
 
         [Fact]
