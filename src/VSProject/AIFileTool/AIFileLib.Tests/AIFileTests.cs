@@ -104,6 +104,10 @@ namespace AIFileConvert.Tests
             Assert.Equal(2, ai.m_TableDataList.Count);
             Assert.Equal("img/b.jpg", ai.m_TableDataList[1].AVI_Image_Path);
 
+            ai.LoadCSV(Write("full.csv", Full), false);
+            ai.LoadCSV_WithoutHeader(Write("one.csv", "DefectCount,1", Title, Row3));
+            Assert.Equal("img/c.jpg", Assert.Single(ai.m_TableDataList).AVI_Image_Path);
+
             string wrongCount = Write("wrong.csv", "DefectCount,3", Title, Row1, Row2);
             Assert.Equal("資料比數有誤，請檢查csv檔.", Assert.Throws<Exception>(() => new AIFile().LoadCSV_WithoutHeader(wrongCount)).Message);
         }

@@ -336,6 +336,7 @@ namespace AIFileConvert
                 throw new Exception("資料Title行有誤，後續資料可能有誤");
             }
 
+            m_TableDataList.Clear();
             m_dic.Clear();
             int iReadCount = 0;
             while (true)
