@@ -233,7 +233,7 @@ namespace AIFileConvert
         /// <returns></returns>
         public bool LoadCSV(string file_path,bool bRecordFilePath) 
         {
-            string whileData = "";
+            string strLine = "";
             TableData aoiData;
 
             if (bRecordFilePath) 
@@ -253,34 +253,34 @@ namespace AIFileConvert
             StreamReader sr = new StreamReader(file_path, Encoding.Default);
 
             /*** 先讀取表頭檔案 ***/
-            whileData = sr.ReadLine();
-            m_TableHeader.Part_No = GetHeaderData("Part_No", whileData);
-            whileData = sr.ReadLine();
-            m_TableHeader.Lot_No = GetHeaderData("Lot_No", whileData);
-            whileData = sr.ReadLine();
-            m_TableHeader.Layer = GetHeaderData("Layer", whileData);
-            whileData = sr.ReadLine();
-            m_TableHeader.OPID = GetHeaderData("OPID", whileData);
-            whileData = sr.ReadLine();
-            m_TableHeader.Batch = Convert.ToInt32(GetHeaderData("Batch", whileData));
-            whileData = sr.ReadLine();
-            m_TableHeader.Step = GetHeaderData("Step", whileData);
-            whileData = sr.ReadLine();
-            whileData = GetHeaderData("AVI_Start_Time", whileData);
-            m_TableHeader.AVI_Start_Time = (whileData.Equals("")) ? DateTime.MinValue : DateTime.ParseExact(whileData, "yyyy/MM/dd HH:mm:ss", CultureInfo.CurrentCulture);
-            whileData = sr.ReadLine();
-            whileData = GetHeaderData("AVI_End_Time", whileData);
-            m_TableHeader.AVI_End_Time = (whileData.Equals("")) ? DateTime.MinValue : DateTime.ParseExact(whileData, "yyyy/MM/dd HH:mm:ss", CultureInfo.CurrentCulture);
-            whileData = sr.ReadLine();
-            m_TableHeader.AVImachine = GetHeaderData("AVImachine", whileData);
+            strLine = sr.ReadLine();
+            m_TableHeader.Part_No = GetHeaderData("Part_No", strLine);
+            strLine = sr.ReadLine();
+            m_TableHeader.Lot_No = GetHeaderData("Lot_No", strLine);
+            strLine = sr.ReadLine();
+            m_TableHeader.Layer = GetHeaderData("Layer", strLine);
+            strLine = sr.ReadLine();
+            m_TableHeader.OPID = GetHeaderData("OPID", strLine);
+            strLine = sr.ReadLine();
+            m_TableHeader.Batch = Convert.ToInt32(GetHeaderData("Batch", strLine));
+            strLine = sr.ReadLine();
+            m_TableHeader.Step = GetHeaderData("Step", strLine);
+            strLine = sr.ReadLine();
+            strLine = GetHeaderData("AVI_Start_Time", strLine);
+            m_TableHeader.AVI_Start_Time = (strLine.Equals("")) ? DateTime.MinValue : DateTime.ParseExact(strLine, "yyyy/MM/dd HH:mm:ss", CultureInfo.CurrentCulture);
+            strLine = sr.ReadLine();
+            strLine = GetHeaderData("AVI_End_Time", strLine);
+            m_TableHeader.AVI_End_Time = (strLine.Equals("")) ? DateTime.MinValue : DateTime.ParseExact(strLine, "yyyy/MM/dd HH:mm:ss", CultureInfo.CurrentCulture);
+            strLine = sr.ReadLine();
+            m_TableHeader.AVImachine = GetHeaderData("AVImachine", strLine);
 
-            whileData = sr.ReadLine();
-            if (!whileData.Equals("")) 
+            strLine = sr.ReadLine();
+            if (!strLine.Equals("")) 
             {
                 throw new Exception("表頭資訊後沒有空白行，後續資料可能有誤");
             }
-            whileData = sr.ReadLine();
-            if (!CheckTableTitle(whileData)) 
+            strLine = sr.ReadLine();
+            if (!CheckTableTitle(strLine)) 
             {
                 throw new Exception("資料Title行有誤，後續資料可能有誤");
             }
@@ -292,9 +292,9 @@ namespace AIFileConvert
             {
                 while (true)
                 {
-                    whileData = sr.ReadLine();
-                    if (whileData == null) break;
-                    aoiData = GetTableData(whileData);
+                    strLine = sr.ReadLine();
+                    if (strLine == null) break;
+                    aoiData = GetTableData(strLine);
                     m_TableDataList.Add(aoiData);
                 }
             }
@@ -312,7 +312,7 @@ namespace AIFileConvert
 
         public bool LoadCSV_WithoutHeader(string file_path) 
         {
-            string whileData = "";
+            string strLine = "";
             TableData aoiData;
 
             if (file_path == null)
@@ -327,11 +327,11 @@ namespace AIFileConvert
             StreamReader sr = new StreamReader(file_path, Encoding.Default);
 
             /*** 讀取DefectCount ***/
-            whileData = sr.ReadLine();
-            int iCount = Convert.ToInt32(GetHeaderData("DefectCount", whileData));
+            strLine = sr.ReadLine();
+            int iCount = Convert.ToInt32(GetHeaderData("DefectCount", strLine));
 
-            whileData = sr.ReadLine();
-            if (!CheckTableTitle(whileData))
+            strLine = sr.ReadLine();
+            if (!CheckTableTitle(strLine))
             {
                 throw new Exception("資料Title行有誤，後續資料可能有誤");
             }
@@ -341,9 +341,9 @@ namespace AIFileConvert
             int iReadCount = 0;
             while (true)
             {
-                whileData = sr.ReadLine();
-                if (whileData == null) break;
-                aoiData = GetTableData(whileData);
+                strLine = sr.ReadLine();
+                if (strLine == null) break;
+                aoiData = GetTableData(strLine);
                 m_TableDataList.Add(aoiData);
                 iReadCount++;
             }
@@ -414,80 +414,80 @@ namespace AIFileConvert
         {
             FileStream fs = new FileStream(file_path, FileMode.Create, FileAccess.Write);
             StreamWriter wr = new StreamWriter(fs, Encoding.Default);
-            string whileData = "";
+            string strLine = "";
 
             /*** 先寫入表頭檔案 ***/
-            whileData = string.Format("Part_No,{0}", m_TableHeader.Part_No);
-            wr.WriteLine(whileData);
-            whileData = string.Format("Lot_No,{0}", m_TableHeader.Lot_No);
-            wr.WriteLine(whileData);
-            whileData = string.Format("Layer,{0}", m_TableHeader.Layer);
-            wr.WriteLine(whileData);
-            whileData = string.Format("OPID,{0}", m_TableHeader.OPID);
-            wr.WriteLine(whileData);
-            whileData = string.Format("Batch,{0}", m_TableHeader.Batch);
-            wr.WriteLine(whileData);
-            whileData = string.Format("Step,{0}", m_TableHeader.Step);
-            wr.WriteLine(whileData);
-            whileData = string.Format("AVI_Start_Time,{0}", (m_TableHeader.AVI_Start_Time == DateTime.MinValue) ? "" : m_TableHeader.AVI_Start_Time.ToString("yyyy/MM/dd HH:mm:ss"));
-            wr.WriteLine(whileData);
-            whileData = string.Format("AVI_End_Time,{0}", (m_TableHeader.AVI_End_Time == DateTime.MinValue) ? "" : m_TableHeader.AVI_End_Time.ToString("yyyy/MM/dd HH:mm:ss"));
-            wr.WriteLine(whileData);
-            whileData = string.Format("AVImachine,{0}", m_TableHeader.AVImachine);
-            wr.WriteLine(whileData);
+            strLine = string.Format("Part_No,{0}", m_TableHeader.Part_No);
+            wr.WriteLine(strLine);
+            strLine = string.Format("Lot_No,{0}", m_TableHeader.Lot_No);
+            wr.WriteLine(strLine);
+            strLine = string.Format("Layer,{0}", m_TableHeader.Layer);
+            wr.WriteLine(strLine);
+            strLine = string.Format("OPID,{0}", m_TableHeader.OPID);
+            wr.WriteLine(strLine);
+            strLine = string.Format("Batch,{0}", m_TableHeader.Batch);
+            wr.WriteLine(strLine);
+            strLine = string.Format("Step,{0}", m_TableHeader.Step);
+            wr.WriteLine(strLine);
+            strLine = string.Format("AVI_Start_Time,{0}", (m_TableHeader.AVI_Start_Time == DateTime.MinValue) ? "" : m_TableHeader.AVI_Start_Time.ToString("yyyy/MM/dd HH:mm:ss"));
+            wr.WriteLine(strLine);
+            strLine = string.Format("AVI_End_Time,{0}", (m_TableHeader.AVI_End_Time == DateTime.MinValue) ? "" : m_TableHeader.AVI_End_Time.ToString("yyyy/MM/dd HH:mm:ss"));
+            wr.WriteLine(strLine);
+            strLine = string.Format("AVImachine,{0}", m_TableHeader.AVImachine);
+            wr.WriteLine(strLine);
 
-            whileData = "";
-            wr.WriteLine(whileData);
-            whileData = "Series_No,Step_No,Step_Code,DefectSeq,Side,Step_Pos_X,Step_Pos_Y,Step_Xvalue,Step_Yvalue,Unit_Xvalue,Unit_Yvalue,AVI_Bin_Code,AVI_Bin_Name,AVI_Image_Path,AI_Flag,AI_Date,AI_ModelVer,VRS_Data_Time,VRSmachine,VRS_Scrapped,VRS_Judge,VRS_Image_Path";
-            wr.WriteLine(whileData);
+            strLine = "";
+            wr.WriteLine(strLine);
+            strLine = "Series_No,Step_No,Step_Code,DefectSeq,Side,Step_Pos_X,Step_Pos_Y,Step_Xvalue,Step_Yvalue,Unit_Xvalue,Unit_Yvalue,AVI_Bin_Code,AVI_Bin_Name,AVI_Image_Path,AI_Flag,AI_Date,AI_ModelVer,VRS_Data_Time,VRSmachine,VRS_Scrapped,VRS_Judge,VRS_Image_Path";
+            wr.WriteLine(strLine);
 
             foreach (TableData tData in m_TableDataList)
             {
-                whileData = "";
-                whileData = whileData + tData.Series_No;
-                whileData = whileData + ",";
-                whileData = whileData + tData.Step_No;
-                whileData = whileData + ",";
-                whileData = whileData + tData.Step_Code;
-                whileData = whileData + ",";
-                whileData = whileData + tData.DefectSeq;
-                whileData = whileData + ",";
-                whileData = whileData + tData.Side;
-                whileData = whileData + ",";
-                whileData = whileData + ((tData.Step_Pos_X == -1) ? "" : tData.Step_Pos_X.ToString());
-                whileData = whileData + ",";
-                whileData = whileData + ((tData.Step_Pos_Y == -1) ? "" : tData.Step_Pos_Y.ToString());
-                whileData = whileData + ",";
-                whileData = whileData + tData.Step_Xvalue.ToString("f4");
-                whileData = whileData + ",";
-                whileData = whileData + tData.Step_Yvalue.ToString("f4");
-                whileData = whileData + ",";
-                whileData = whileData + tData.Unit_Xvalue.ToString("f4");
-                whileData = whileData + ",";
-                whileData = whileData + tData.Unit_Yvalue.ToString("f4");
-                whileData = whileData + ",";
-                whileData = whileData + tData.AVI_Bin_Code;
-                whileData = whileData + ",";
-                whileData = whileData + tData.AVI_Bin_Name;
-                whileData = whileData + ",";
-                whileData = whileData + tData.AVI_Image_Path;
-                whileData = whileData + ",";
-                whileData = whileData + tData.AI_Flag;
-                whileData = whileData + ",";
-                whileData = whileData + ((tData.AI_Date == DateTime.MinValue) ? "" : tData.AI_Date.ToString("yyyy/MM/dd HH:mm:ss"));
-                whileData = whileData + ",";
-                whileData = whileData + tData.AI_ModelVer;
-                whileData = whileData + ",";
-                whileData = whileData + ((tData.VRS_Data_Time == DateTime.MinValue) ? "" : tData.VRS_Data_Time.ToString("yyyy/MM/dd HH:mm:ss"));
-                whileData = whileData + ",";
-                whileData = whileData + tData.VRSmachine;
-                whileData = whileData + ",";
-                whileData = whileData + ((tData.VRS_Scrapped == -1) ? "" : tData.VRS_Scrapped.ToString());
-                whileData = whileData + ",";
-                whileData = whileData + tData.VRS_Judge;
-                whileData = whileData + ",";
-                whileData = whileData + tData.VRS_Image_Path;
-                wr.WriteLine(whileData);
+                strLine = "";
+                strLine = strLine + tData.Series_No;
+                strLine = strLine + ",";
+                strLine = strLine + tData.Step_No;
+                strLine = strLine + ",";
+                strLine = strLine + tData.Step_Code;
+                strLine = strLine + ",";
+                strLine = strLine + tData.DefectSeq;
+                strLine = strLine + ",";
+                strLine = strLine + tData.Side;
+                strLine = strLine + ",";
+                strLine = strLine + ((tData.Step_Pos_X == -1) ? "" : tData.Step_Pos_X.ToString());
+                strLine = strLine + ",";
+                strLine = strLine + ((tData.Step_Pos_Y == -1) ? "" : tData.Step_Pos_Y.ToString());
+                strLine = strLine + ",";
+                strLine = strLine + tData.Step_Xvalue.ToString("f4");
+                strLine = strLine + ",";
+                strLine = strLine + tData.Step_Yvalue.ToString("f4");
+                strLine = strLine + ",";
+                strLine = strLine + tData.Unit_Xvalue.ToString("f4");
+                strLine = strLine + ",";
+                strLine = strLine + tData.Unit_Yvalue.ToString("f4");
+                strLine = strLine + ",";
+                strLine = strLine + tData.AVI_Bin_Code;
+                strLine = strLine + ",";
+                strLine = strLine + tData.AVI_Bin_Name;
+                strLine = strLine + ",";
+                strLine = strLine + tData.AVI_Image_Path;
+                strLine = strLine + ",";
+                strLine = strLine + tData.AI_Flag;
+                strLine = strLine + ",";
+                strLine = strLine + ((tData.AI_Date == DateTime.MinValue) ? "" : tData.AI_Date.ToString("yyyy/MM/dd HH:mm:ss"));
+                strLine = strLine + ",";
+                strLine = strLine + tData.AI_ModelVer;
+                strLine = strLine + ",";
+                strLine = strLine + ((tData.VRS_Data_Time == DateTime.MinValue) ? "" : tData.VRS_Data_Time.ToString("yyyy/MM/dd HH:mm:ss"));
+                strLine = strLine + ",";
+                strLine = strLine + tData.VRSmachine;
+                strLine = strLine + ",";
+                strLine = strLine + ((tData.VRS_Scrapped == -1) ? "" : tData.VRS_Scrapped.ToString());
+                strLine = strLine + ",";
+                strLine = strLine + tData.VRS_Judge;
+                strLine = strLine + ",";
+                strLine = strLine + tData.VRS_Image_Path;
+                wr.WriteLine(strLine);
             }
 
             wr.Close();
@@ -499,61 +499,61 @@ namespace AIFileConvert
         {
             FileStream fs = new FileStream(file_path, FileMode.Create, FileAccess.Write);
             StreamWriter wr = new StreamWriter(fs, Encoding.Default);
-            string whileData = "";
+            string strLine = "";
 
             /*** 先寫入DefectCount ***/
-            whileData = string.Format("DefectCount,{0}", m_TableDataList.Count);
-            wr.WriteLine(whileData);
-            whileData = "Series_No,Step_No,Step_Code,DefectSeq,Side,Step_Pos_X,Step_Pos_Y,Step_Xvalue,Step_Yvalue,Unit_Xvalue,Unit_Yvalue,AVI_Bin_Code,AVI_Bin_Name,AVI_Image_Path,AI_Flag,AI_Date,AI_ModelVer,VRS_Data_Time,VRSmachine,VRS_Scrapped,VRS_Judge,VRS_Image_Path";
-            wr.WriteLine(whileData);
+            strLine = string.Format("DefectCount,{0}", m_TableDataList.Count);
+            wr.WriteLine(strLine);
+            strLine = "Series_No,Step_No,Step_Code,DefectSeq,Side,Step_Pos_X,Step_Pos_Y,Step_Xvalue,Step_Yvalue,Unit_Xvalue,Unit_Yvalue,AVI_Bin_Code,AVI_Bin_Name,AVI_Image_Path,AI_Flag,AI_Date,AI_ModelVer,VRS_Data_Time,VRSmachine,VRS_Scrapped,VRS_Judge,VRS_Image_Path";
+            wr.WriteLine(strLine);
 
             foreach (TableData tData in m_TableDataList)
             {
-                whileData = "";
-                whileData = whileData + tData.Series_No;
-                whileData = whileData + ",";
-                whileData = whileData + tData.Step_No;
-                whileData = whileData + ",";
-                whileData = whileData + tData.Step_Code;
-                whileData = whileData + ",";
-                whileData = whileData + tData.DefectSeq;
-                whileData = whileData + ",";
-                whileData = whileData + tData.Side;
-                whileData = whileData + ",";
-                whileData = whileData + ((tData.Step_Pos_X == -1) ? "" : tData.Step_Pos_X.ToString());
-                whileData = whileData + ",";
-                whileData = whileData + ((tData.Step_Pos_Y == -1) ? "" : tData.Step_Pos_Y.ToString());
-                whileData = whileData + ",";
-                whileData = whileData + tData.Step_Xvalue;
-                whileData = whileData + ",";
-                whileData = whileData + tData.Step_Yvalue;
-                whileData = whileData + ",";
-                whileData = whileData + tData.Unit_Xvalue;
-                whileData = whileData + ",";
-                whileData = whileData + tData.Unit_Yvalue;
-                whileData = whileData + ",";
-                whileData = whileData + tData.AVI_Bin_Code;
-                whileData = whileData + ",";
-                whileData = whileData + tData.AVI_Bin_Name;
-                whileData = whileData + ",";
-                whileData = whileData + tData.AVI_Image_Path;
-                whileData = whileData + ",";
-                whileData = whileData + tData.AI_Flag;
-                whileData = whileData + ",";
-                whileData = whileData + ((tData.AI_Date == DateTime.MinValue) ? "" : tData.AI_Date.ToString("yyyy/MM/dd HH:mm:ss"));
-                whileData = whileData + ",";
-                whileData = whileData + tData.AI_ModelVer;
-                whileData = whileData + ",";
-                whileData = whileData + ((tData.VRS_Data_Time == DateTime.MinValue) ? "" : tData.VRS_Data_Time.ToString("yyyy/MM/dd HH:mm:ss"));
-                whileData = whileData + ",";
-                whileData = whileData + tData.VRSmachine;
-                whileData = whileData + ",";
-                whileData = whileData + ((tData.VRS_Scrapped == -1) ? "" : tData.VRS_Scrapped.ToString());
-                whileData = whileData + ",";
-                whileData = whileData + tData.VRS_Judge;
-                whileData = whileData + ",";
-                whileData = whileData + tData.VRS_Image_Path;
-                wr.WriteLine(whileData);
+                strLine = "";
+                strLine = strLine + tData.Series_No;
+                strLine = strLine + ",";
+                strLine = strLine + tData.Step_No;
+                strLine = strLine + ",";
+                strLine = strLine + tData.Step_Code;
+                strLine = strLine + ",";
+                strLine = strLine + tData.DefectSeq;
+                strLine = strLine + ",";
+                strLine = strLine + tData.Side;
+                strLine = strLine + ",";
+                strLine = strLine + ((tData.Step_Pos_X == -1) ? "" : tData.Step_Pos_X.ToString());
+                strLine = strLine + ",";
+                strLine = strLine + ((tData.Step_Pos_Y == -1) ? "" : tData.Step_Pos_Y.ToString());
+                strLine = strLine + ",";
+                strLine = strLine + tData.Step_Xvalue;
+                strLine = strLine + ",";
+                strLine = strLine + tData.Step_Yvalue;
+                strLine = strLine + ",";
+                strLine = strLine + tData.Unit_Xvalue;
+                strLine = strLine + ",";
+                strLine = strLine + tData.Unit_Yvalue;
+                strLine = strLine + ",";
+                strLine = strLine + tData.AVI_Bin_Code;
+                strLine = strLine + ",";
+                strLine = strLine + tData.AVI_Bin_Name;
+                strLine = strLine + ",";
+                strLine = strLine + tData.AVI_Image_Path;
+                strLine = strLine + ",";
+                strLine = strLine + tData.AI_Flag;
+                strLine = strLine + ",";
+                strLine = strLine + ((tData.AI_Date == DateTime.MinValue) ? "" : tData.AI_Date.ToString("yyyy/MM/dd HH:mm:ss"));
+                strLine = strLine + ",";
+                strLine = strLine + tData.AI_ModelVer;
+                strLine = strLine + ",";
+                strLine = strLine + ((tData.VRS_Data_Time == DateTime.MinValue) ? "" : tData.VRS_Data_Time.ToString("yyyy/MM/dd HH:mm:ss"));
+                strLine = strLine + ",";
+                strLine = strLine + tData.VRSmachine;
+                strLine = strLine + ",";
+                strLine = strLine + ((tData.VRS_Scrapped == -1) ? "" : tData.VRS_Scrapped.ToString());
+                strLine = strLine + ",";
+                strLine = strLine + tData.VRS_Judge;
+                strLine = strLine + ",";
+                strLine = strLine + tData.VRS_Image_Path;
+                wr.WriteLine(strLine);
             }
             wr.Close();
             fs.Close();
