@@ -139,7 +139,7 @@ namespace AIFileConvert
         }
         private DateTime GetDateTime(string DateTimeStr) 
         {
-            bool bretrun=true;
+            bool bReturn=true;
             DateTime retS = DateTime.MinValue;
             try
             {
@@ -147,21 +147,21 @@ namespace AIFileConvert
             }
             catch (Exception)
             {
-                bretrun=false; 
+                bReturn=false; 
             }
-            if (!bretrun)
+            if (!bReturn)
             {
                 try
                 {
                     retS = Convert.ToDateTime(DateTimeStr);
-                    bretrun = true;
+                    bReturn = true;
                 }
                 catch (Exception)
                 {
-                    bretrun = false; 
+                    bReturn = false; 
                 }
             }
-            if (bretrun)
+            if (bReturn)
                 return retS;
             else
                 return DateTime.MinValue;
@@ -360,7 +360,7 @@ namespace AIFileConvert
         public bool SaveCSV()
         {
            
-            bool bretrun=false;
+            bool bReturn=false;
             bool bbackup=false;
             string backupfile = "";
 
@@ -373,7 +373,7 @@ namespace AIFileConvert
             }
             try
             {
-                bretrun = SaveCSV(m_strFilePath);
+                bReturn = SaveCSV(m_strFilePath);
             }
             catch (Exception ex)
             {
@@ -389,13 +389,13 @@ namespace AIFileConvert
                 }
                 
                 string msgout = "更新AI檔案失敗：" + ex.Message;
-                bretrun = false;
+                bReturn = false;
             }
 
             // save失敗，直接回傳
-            if (!bretrun)
+            if (!bReturn)
             {
-                return bretrun;
+                return bReturn;
             }
 
             // save成功，刪除前期備份檔案
@@ -407,7 +407,7 @@ namespace AIFileConvert
                 }
             }            
             
-            return bretrun;
+            return bReturn;
         }
 
         public bool SaveCSV(string file_path)
