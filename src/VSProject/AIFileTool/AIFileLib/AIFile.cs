@@ -375,7 +375,7 @@ namespace AIFileConvert
             {
                 bReturn = SaveCSV(m_strFilePath);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 if (File.Exists(m_strFilePath))
                 {
@@ -388,7 +388,6 @@ namespace AIFileConvert
                     File.Delete(backupfile);
                 }
                 
-                string msgout = "更新AI檔案失敗：" + ex.Message;
                 bReturn = false;
             }
 
